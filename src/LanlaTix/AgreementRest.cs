@@ -2,6 +2,7 @@ using MiniJSON;
 using UnityEngine;
 using UnityEngine.Analytics;
 using System.Collections.Generic;
+using System.Linq;
 using TALNETRO;
 
 namespace LanlaTix

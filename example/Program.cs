@@ -1,0 +1,69 @@
+// The start: builds the Sling scene with the game-server stand-in beside it, runs the player loop in step
+// with the real clock, and turns each typed command into what Unity and its player would deliver.
+using System;
+using System.Globalization;
+using System.Threading;
+using GameServerStandIn;
+using TALNETRO;
+using UnityEngine;
+
+public static class Program
+{
+    private const float FRAME = 1f / 60f;
+
+    public static int Main()
+    {
+        using (var server = new GameServer(GameServer.PortSetting))
+        {
+            Constants.SERVER_URL = server.Url;
+            Debug.Log("Game server stand-in on " + server.Url + ", PlayerPrefs in " + PlayerPrefs.FilePath);
+            SlingGameManager sling = SlingScene.Build();
+            Wait(FRAME);
+
+            string line;
+            while ((line = Console.ReadLine()) != null)
+            {
+                string[] words = line.Trim().Split(' ', StringSplitOptions.RemoveEmptyEntries);
+                if (words.Length == 0)
+                    continue;
+                Console.WriteLine("> " + string.Join(" ", words));
+                string argument = words.Length > 1 ? words[1] : string.Empty;
+                switch (words[0])
+                {
+                    case "wait": Wait(float.Parse(argument, CultureInfo.InvariantCulture)); continue;
+                    case "press": Input.SetMouseButton(0, true); break;
+                    case "release": Input.SetMouseButton(0, false); break;
+                    case "key": Input.SetKeyDown((KeyCode)Enum.Parse(typeof(KeyCode), argument.ToUpperInvariant())); break;
+                    case "start": sling.StartGame(); break;
+                    case "restart": sling.RestartGame(); break;
+                    case "quit": sling.QuitGame(); break;
+                    case "pass": SlingScene.Pass(); break;
+                    case "crash": SlingScene.Crash(); break;
+                    case "ok": ForegroundManager.Instance.ClickOk(); break;
+                    case "cancel": ForegroundManager.Instance.ClickCancel(); break;
+                    case "panel": PanelManager.Instance.OpenPanel((PANEL)Enum.Parse(typeof(PANEL), argument.ToUpperInvariant())); break;
+                    case "character": sling.CurrentCharacterIndex = int.Parse(argument); break;
+                    case "state": Console.WriteLine(SlingScene.State()); continue;
+                    default: Console.WriteLine("commands: wait <seconds>, press, release, key <L|S|X|C>, start, restart, quit, pass, crash, ok, cancel, panel <NAME>, character <index>, state"); continue;
+                }
+                Wait(FRAME);
+            }
+        }
+        return 0;
+    }
+
+    // Runs the player loop for that long, a frame every 1/60 s of the real clock.
+    private static void Wait(float seconds)
+    {
+        var clock = System.Diagnostics.Stopwatch.StartNew();
+        double elapsed = 0;
+        while (elapsed < seconds - 0.0001)
+        {
+            SlingScene.Frame(FRAME);
+            elapsed += FRAME;
+            int sleep = (int)((elapsed - clock.Elapsed.TotalSeconds) * 1000);
+            if (sleep > 0)
+                Thread.Sleep(sleep);
+        }
+    }
+}
