@@ -37,4 +37,21 @@ public class NetworkIDTests
             NetworkID.UserAccessToken = "token";
         }
     }
+
+    [Fact]
+    public void IdsAreKeptInThePlayerPrefsFile()
+    {
+        string file = Path.Combine(Path.GetTempPath(), "bigtime-tests-" + Guid.NewGuid() + ".json");
+        PlayerPrefs.FilePath = file;
+        NetworkID.AppID = "app";
+        NetworkID.AppToken = "apptok";
+        NetworkID.UserID = "user";
+        NetworkID.UserAccessToken = "tok";
+
+        PlayerPrefs.FilePath = file + ".other";
+        Assert.Equal("", NetworkID.UserID);
+        PlayerPrefs.FilePath = file; // reloads the file
+        Assert.Equal(("app", "apptok", "user", "tok"), (NetworkID.AppID, NetworkID.AppToken, NetworkID.UserID, NetworkID.UserAccessToken));
+        File.Delete(file);
+    }
 }

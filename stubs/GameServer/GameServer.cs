@@ -43,6 +43,9 @@ namespace GameServerStandIn
 
         public string Url { get; private set; }
 
+        // The User-Agent header of the last POST.
+        public string UserAgent { get; private set; }
+
         public static int PortSetting
         {
             get
@@ -86,6 +89,7 @@ namespace GameServerStandIn
             int status = 200;
             if (context.Request.HttpMethod == "POST")
             {
+                UserAgent = context.Request.UserAgent;
                 Dictionary<string, string> form;
                 using (var reader = new StreamReader(context.Request.InputStream, Encoding.UTF8))
                     form = ParseForm(reader.ReadToEnd());
