@@ -11,17 +11,11 @@ namespace UnityEngine
     {
         private const BindingFlags InstanceFields = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
 
-        internal static Object Clone(Object original, Transform parent, bool worldPositionStays, Vector3? position, Quaternion? rotation)
+        // Copies a scene object or prefab (the original's whole hierarchy) under parent.
+        internal static Object Clone(Object original, Transform parent)
         {
-            if (ReferenceEquals(original, null) || original.isDestroyed)
-            {
-                throw new ArgumentException("The Object you want to instantiate is null.");
-            }
-            GameObject srcRoot = original as GameObject ?? (original as Component)?.gameObject;
-            if (srcRoot == null) return CloneAsset(original);
-
+            GameObject srcRoot = original as GameObject ?? ((Component)original).gameObject;
             var map = new Dictionary<object, object>(ReferenceEqualityComparer.Instance);
-            bool intoPrefab = parent != null && parent.go.isPrefab;
             GameObject copyRoot = CopyObjects(srcRoot, map);
 
             // Serialized state of every component, references re-pointed inside the copy.
@@ -31,36 +25,16 @@ namespace UnityEngine
             }
 
             copyRoot.name = srcRoot.name + "(Clone)";
-            Transform t = copyRoot.transform;
-            if (parent != null)
-            {
-                if (worldPositionStays)
-                {
-                    // Keep the original's world placement.
-                    Vector3 wp = srcRoot.transform.position;
-                    Quaternion wr = srcRoot.transform.rotation;
-                    t.SetParentRaw(parent);
-                    t.position = wp;
-                    t.rotation = wr;
-                }
-                else
-                {
-                    t.SetParentRaw(parent);
-                }
-            }
-            if (position.HasValue) t.position = position.Value;
-            if (rotation.HasValue) t.rotation = rotation.Value;
-
-            Host.FinishBuilding(copyRoot, intoPrefab);
+            if (parent != null) copyRoot.transform.SetParentRaw(parent);
+            Host.FinishBuilding(copyRoot);
             return original is GameObject ? copyRoot : (Object)map[original];
         }
 
         // Creates the GameObjects, transforms and empty components of the copy.
         private static GameObject CopyObjects(GameObject src, Dictionary<object, object> map)
         {
-            var copy = new GameObject(src.name, src.transform is RectTransform, false, true);
+            var copy = new GameObject(src.name, src.transform is RectTransform, true);
             copy.tag = src.tag;
-            copy.layer = src.layer;
             copy.activeSelfValue = src.activeSelfValue;
             copy.transform.CopyLocalFrom(src.transform);
             map[src] = copy;
@@ -75,34 +49,14 @@ namespace UnityEngine
             }
             foreach (Transform child in src.transform.childList)
             {
-                GameObject childCopy = CopyObjects(child.go, map);
-                childCopy.transform.SetParentRaw(copy.transform);
+                CopyObjects(child.go, map).transform.SetParentRaw(copy.transform);
             }
             return copy;
         }
 
-        private static Object CloneAsset(Object original)
+        private static bool IsEngineType(Type t)
         {
-            Object copy;
-            if (original is Material m)
-            {
-                copy = new Material(m);
-            }
-            else
-            {
-                copy = (Object)Activator.CreateInstance(original.GetType(), true);
-                var map = new Dictionary<object, object>(ReferenceEqualityComparer.Instance) { [original] = copy };
-                CopyFields(original, copy, original.GetType(), map, 0);
-            }
-            copy.name = original.name + "(Clone)";
-            return copy;
-        }
-
-        internal static bool IsEngineType(Type t)
-        {
-            string ns = t.Namespace;
-            if (ns == null || t.Assembly != typeof(Object).Assembly) return false;
-            return ns == "UnityEngine" || ns.StartsWith("UnityEngine.", StringComparison.Ordinal) || ns == "TMPro";
+            return t.Assembly == typeof(Object).Assembly && (t.Namespace == "TMPro" || t.Namespace != null && t.Namespace.StartsWith("UnityEngine", StringComparison.Ordinal));
         }
 
         // Copies fields along the class chain: all fields of the engine's own classes, serialized fields of user classes.
@@ -113,56 +67,41 @@ namespace UnityEngine
                 bool engine = IsEngineType(t);
                 foreach (FieldInfo f in t.GetFields(InstanceFields))
                 {
-                    if (f.IsInitOnly || f.IsLiteral) continue;
-                    if (f.IsDefined(typeof(NonSerializedAttribute), false)) continue;
+                    if (f.IsInitOnly || f.IsLiteral || f.IsDefined(typeof(NonSerializedAttribute), false)) continue;
                     Type ft = f.FieldType;
                     if (typeof(Delegate).IsAssignableFrom(ft) || ft == typeof(Coroutine) || typeof(IEnumerator).IsAssignableFrom(ft) && !typeof(IEnumerable).IsAssignableFrom(ft)) continue;
-                    if (!engine)
-                    {
-                        if (!f.IsPublic && !f.IsDefined(typeof(SerializeField), false)) continue;
-                        if (!IsSerializableType(ft)) continue;
-                    }
-                    f.SetValue(dst, MapValue(f.GetValue(src), map, engine, depth));
+                    if (!engine && (!f.IsPublic && !f.IsDefined(typeof(SerializeField), false) || !IsSerializableType(ft))) continue;
+                    f.SetValue(dst, MapValue(f.GetValue(src), map, depth));
                 }
             }
         }
 
         private static bool IsSerializableType(Type t)
         {
-            if (t.IsPrimitive || t.IsEnum || t == typeof(string) || t.IsValueType) return true;
-            if (typeof(Object).IsAssignableFrom(t)) return true;
+            if (t.IsValueType || t == typeof(string) || typeof(Object).IsAssignableFrom(t)) return true;
             if (t.IsArray) return t.GetArrayRank() == 1 && IsSerializableType(t.GetElementType());
             if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>)) return IsSerializableType(t.GetGenericArguments()[0]);
-            if (t.IsAbstract || t.IsInterface) return false;
-            return t.IsDefined(typeof(SerializableAttribute), false);
+            return !t.IsAbstract && !t.IsInterface && t.IsDefined(typeof(SerializableAttribute), false);
         }
 
-        private static object MapValue(object value, Dictionary<object, object> map, bool engine, int depth)
+        private static object MapValue(object value, Dictionary<object, object> map, int depth)
         {
             if (value == null) return null;
             if (value is Object o) return map.TryGetValue(o, out object mapped) ? mapped : o;
             Type t = value.GetType();
-            if (t.IsPrimitive || t.IsEnum || value is string || t.IsValueType) return value;
+            if (t.IsValueType || value is string) return value;
             if (depth > 10) return null;
             if (value is Array array)
             {
-                if (array.Rank != 1) return array.Clone();
                 Array copy = Array.CreateInstance(t.GetElementType(), array.Length);
-                for (int i = 0; i < array.Length; i++) copy.SetValue(MapValue(array.GetValue(i), map, engine, depth + 1), i);
+                for (int i = 0; i < array.Length; i++) copy.SetValue(MapValue(array.GetValue(i), map, depth + 1), i);
                 return copy;
             }
             if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>))
             {
                 var source = (IList)value;
                 var copy = (IList)Activator.CreateInstance(t, source.Count);
-                foreach (object item in source) copy.Add(MapValue(item, map, engine, depth + 1));
-                return copy;
-            }
-            if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(Dictionary<,>))
-            {
-                var source = (IDictionary)value;
-                var copy = (IDictionary)Activator.CreateInstance(t);
-                foreach (DictionaryEntry e in source) copy[MapValue(e.Key, map, engine, depth + 1)] = MapValue(e.Value, map, engine, depth + 1);
+                foreach (object item in source) copy.Add(MapValue(item, map, depth + 1));
                 return copy;
             }
             if (t.IsDefined(typeof(SerializableAttribute), false) && !(value is Delegate))

@@ -6,17 +6,11 @@ using System.Text.Json;
 
 namespace UnityEngine
 {
-    public class PlayerPrefsException : Exception
-    {
-        public PlayerPrefsException(string error) : base(error) { }
-    }
-
     public static class PlayerPrefs
     {
         private sealed class Store
         {
             public Dictionary<string, int> ints { get; set; } = new Dictionary<string, int>();
-            public Dictionary<string, float> floats { get; set; } = new Dictionary<string, float>();
             public Dictionary<string, string> strings { get; set; } = new Dictionary<string, string>();
         }
 
@@ -31,25 +25,18 @@ namespace UnityEngine
             {
                 lock (gate)
                 {
-                    if (filePath == null) filePath = DefaultPath();
-                    return filePath;
+                    return filePath ?? (filePath = Environment.GetEnvironmentVariable("UNITY_PLAYERPREFS") is string env && env.Length > 0 ? env
+                        : Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "bigtime", "playerprefs.json"));
                 }
             }
             set
             {
                 lock (gate)
                 {
-                    filePath = string.IsNullOrEmpty(value) ? DefaultPath() : value;
+                    filePath = string.IsNullOrEmpty(value) ? null : value;
                     store = null;
                 }
             }
-        }
-
-        private static string DefaultPath()
-        {
-            string env = Environment.GetEnvironmentVariable("UNITY_PLAYERPREFS");
-            if (!string.IsNullOrEmpty(env)) return env;
-            return Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "bigtime", "playerprefs.json");
         }
 
         private static Store Data
@@ -71,7 +58,6 @@ namespace UnityEngine
                     if (s != null)
                     {
                         s.ints = s.ints ?? new Dictionary<string, int>();
-                        s.floats = s.floats ?? new Dictionary<string, float>();
                         s.strings = s.strings ?? new Dictionary<string, string>();
                         return s;
                     }
@@ -95,31 +81,12 @@ namespace UnityEngine
         }
 
         // A key holds one value of one type: setting it removes any value of another type.
-        private static void Forget(Store s, string key)
-        {
-            s.ints.Remove(key);
-            s.floats.Remove(key);
-            s.strings.Remove(key);
-        }
-
         public static void SetInt(string key, int value)
         {
             lock (gate)
             {
-                Store s = Data;
-                Forget(s, key);
-                s.ints[key] = value;
-                Write();
-            }
-        }
-
-        public static void SetFloat(string key, float value)
-        {
-            lock (gate)
-            {
-                Store s = Data;
-                Forget(s, key);
-                s.floats[key] = value;
+                Data.strings.Remove(key);
+                Data.ints[key] = value;
                 Write();
             }
         }
@@ -128,14 +95,11 @@ namespace UnityEngine
         {
             lock (gate)
             {
-                Store s = Data;
-                Forget(s, key);
-                s.strings[key] = value ?? "";
+                Data.ints.Remove(key);
+                Data.strings[key] = value ?? "";
                 Write();
             }
         }
-
-        public static int GetInt(string key) { return GetInt(key, 0); }
 
         public static int GetInt(string key, int defaultValue)
         {
@@ -145,18 +109,6 @@ namespace UnityEngine
             }
         }
 
-        public static float GetFloat(string key) { return GetFloat(key, 0f); }
-
-        public static float GetFloat(string key, float defaultValue)
-        {
-            lock (gate)
-            {
-                return Data.floats.TryGetValue(key, out float v) ? v : defaultValue;
-            }
-        }
-
-        public static string GetString(string key) { return GetString(key, ""); }
-
         public static string GetString(string key, string defaultValue)
         {
             lock (gate)
@@ -165,36 +117,14 @@ namespace UnityEngine
             }
         }
 
-        public static bool HasKey(string key)
-        {
-            lock (gate)
-            {
-                Store s = Data;
-                return s.ints.ContainsKey(key) || s.floats.ContainsKey(key) || s.strings.ContainsKey(key);
-            }
-        }
-
         public static void DeleteKey(string key)
         {
             lock (gate)
             {
-                Store s = Data;
-                if (!(s.ints.ContainsKey(key) || s.floats.ContainsKey(key) || s.strings.ContainsKey(key))) return;
-                Forget(s, key);
-                Write();
+                if (Data.ints.Remove(key) | Data.strings.Remove(key)) Write();
             }
         }
 
-        public static void DeleteAll()
-        {
-            lock (gate)
-            {
-                store = new Store();
-                Write();
-            }
-        }
-
-        // Everything is already written after each change.
         public static void Save()
         {
             lock (gate)

@@ -9,7 +9,7 @@ using System.Threading.Tasks;
 
 namespace UnityEngine
 {
-    public class WWW : CustomYieldInstruction, IDisposable
+    public class WWW : IDisposable
     {
         private static readonly HttpClient client = new HttpClient(new SocketsHttpHandler { UseCookies = false }) { Timeout = TimeSpan.FromSeconds(60) };
         private static int pending;
@@ -26,13 +26,8 @@ namespace UnityEngine
 
         public WWW(string url) : this(url, null, null) { }
 
-        public WWW(string url, WWWForm form) : this(url, form.data, form.headers) { }
-
-        public WWW(string url, byte[] postData) : this(url, postData, new Dictionary<string, string> { { "Content-Type", "application/x-www-form-urlencoded" } }) { }
-
         public WWW(string url, byte[] postData, Dictionary<string, string> headers)
         {
-            this.url = url;
             HttpRequestMessage request;
             try
             {
@@ -48,19 +43,13 @@ namespace UnityEngine
             Task.Run(() => Send(request));
         }
 
-        public string url { get; private set; }
         public bool isDone { get { return done; } }
-        public float progress { get { return done ? 1f : 0f; } }
-        public float uploadProgress { get { return done ? 1f : 0f; } }
-        public int bytesDownloaded { get { return done ? body.Length : 0; } }
         public string error { get { return done ? errorText : null; } }
-        public byte[] bytes { get { return done ? body : new byte[0]; } }
         public string text { get { return done ? Encoding.UTF8.GetString(body) : ""; } }
         public Dictionary<string, string> responseHeaders { get { return done ? headersReceived : new Dictionary<string, string>(); } }
 
-        public override bool keepWaiting { get { return !done && !disposed; } }
-
-        public Texture2D texture { get { return new Texture2D(2, 2); } }
+        // A coroutine that yields the request waits until it is done or disposed.
+        internal bool keepWaiting { get { return !done && !disposed; } }
 
         private static HttpRequestMessage BuildRequest(string url, byte[] postData, Dictionary<string, string> headers)
         {
@@ -72,9 +61,8 @@ namespace UnityEngine
                 if (string.Equals(h.Key, "Content-Type", StringComparison.OrdinalIgnoreCase))
                 {
                     if (request.Content != null) request.Content.Headers.ContentType = MediaTypeHeaderValue.Parse(h.Value);
-                    continue;
                 }
-                if (!request.Headers.TryAddWithoutValidation(h.Key, h.Value) && request.Content != null)
+                else if (!request.Headers.TryAddWithoutValidation(h.Key, h.Value) && request.Content != null)
                 {
                     request.Content.Headers.TryAddWithoutValidation(h.Key, h.Value);
                 }
@@ -82,6 +70,7 @@ namespace UnityEngine
             return request;
         }
 
+        // Any answer (whatever its status) fills text and headers, with a STATUS line; error is set only with no answer.
         private async Task Send(HttpRequestMessage request)
         {
             try
@@ -124,9 +113,6 @@ namespace UnityEngine
             disposed = true;
             if (!done) cancel.Cancel();
         }
-
-        public static string EscapeURL(string s) { return Uri.EscapeDataString(s ?? ""); }
-        public static string UnEscapeURL(string s) { return Uri.UnescapeDataString((s ?? "").Replace('+', ' ')); }
     }
 
     public class WWWForm
@@ -134,8 +120,6 @@ namespace UnityEngine
         private readonly List<KeyValuePair<string, string>> fields = new List<KeyValuePair<string, string>>();
 
         public void AddField(string fieldName, string value) { fields.Add(new KeyValuePair<string, string>(fieldName, value ?? "")); }
-        public void AddField(string fieldName, string value, Encoding e) { AddField(fieldName, value); }
-        public void AddField(string fieldName, int i) { AddField(fieldName, i.ToString(System.Globalization.CultureInfo.InvariantCulture)); }
 
         // url-encoded body: k=v&k2=v2
         public byte[] data
