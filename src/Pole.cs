@@ -39,13 +39,11 @@ public class Pole : MonoBehaviour
         line.SetPosition(1, body.position);
     }
 
-    // The pole is done once released: GetPole moves on to the next one.
     public void Unlatch()
     {
         Latched = false;
         body = null;
         Singleton<SlingGameManager>.Instance.lineRenderer.enabled = false;
-        SetDisable();
     }
 
     public void SetDisable()

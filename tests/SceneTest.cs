@@ -11,7 +11,7 @@ public abstract class SceneTest : IDisposable
     protected const float FRAME = 1f / 60f;
 
     protected readonly GameServer Server;
-    protected readonly SlingGameManager Sling;
+    protected SlingGameManager Sling;
     protected readonly List<string> Logs = new List<string>();
     private readonly string _prefs = Path.Combine(Path.GetTempPath(), "bigtime-test-" + Guid.NewGuid() + ".json");
 
