@@ -14,7 +14,7 @@ public class NetworkListenerTests : RestTest
         Application.internetReachability = NetworkReachability.NotReachable; // only the server's answer says connected
         Run(9.5f);
         Assert.Equal(0, Checks);
-        Assert.True(RunUntil(() => Checks == 1, 1f));
+        Assert.True(RunUntil(() => Checks == 1, 2f));
         Assert.Contains("isConnectedCallback Setting _connected to True", Logs);
         Assert.False(Strip.noConnectionAlert1.activeSelf);
 

@@ -6,25 +6,9 @@ using UnityEngine;
 
 namespace TALNETRO
 {
-	public class NetworkCommunication : MonoBehaviour
+	public class NetworkCommunication : Singleton<NetworkCommunication>
 	{
-		private static NetworkCommunication _instance;
-
 		public bool isSessionExpired;
-
-		public static NetworkCommunication Instance
-		{
-			get
-			{
-				if (_instance == null)
-				{
-					_instance = FindObjectOfType(typeof(NetworkCommunication)) as NetworkCommunication;
-					if (_instance == null)
-						_instance = new GameObject("NetworkCommunication").AddComponent<NetworkCommunication>();
-				}
-				return _instance;
-			}
-		}
 
 		// The device has a network.
 		public bool isOnline

@@ -10,27 +10,11 @@ namespace TALNETRO
 		public PANEL type;
 	}
 
-	public class PanelManager : MonoBehaviour
+	public class PanelManager : Singleton<PanelManager>
 	{
-		private static PanelManager _instance;
-
 		public PANEL type = PANEL.NONE;
 		public PANEL lastType = PANEL.NONE;
 		public Panel lastPanel;
-
-		public static PanelManager Instance
-		{
-			get
-			{
-				if (_instance == null)
-				{
-					_instance = FindObjectOfType(typeof(PanelManager)) as PanelManager;
-					if (_instance == null)
-						_instance = new GameObject("PanelManager").AddComponent<PanelManager>();
-				}
-				return _instance;
-			}
-		}
 
 		public void OpenPanel(PANEL panel)
 		{
@@ -41,25 +25,9 @@ namespace TALNETRO
 		}
 	}
 
-	public class PlatformPanelManager : MonoBehaviour
+	public class PlatformPanelManager : Singleton<PlatformPanelManager>
 	{
-		private static PlatformPanelManager _instance;
-
 		public SCENE currentScene = SCENE.MAIN;
-
-		public static PlatformPanelManager Instance
-		{
-			get
-			{
-				if (_instance == null)
-				{
-					_instance = FindObjectOfType(typeof(PlatformPanelManager)) as PlatformPanelManager;
-					if (_instance == null)
-						_instance = new GameObject("PlatformPanelManager").AddComponent<PlatformPanelManager>();
-				}
-				return _instance;
-			}
-		}
 
 		public void SwitchScene(SCENE scene, PANEL panel)
 		{
@@ -78,25 +46,9 @@ namespace TALNETRO
 	}
 
 	// The multi-game platform's scene manager; in this single-game app it forwards to PlatformPanelManager.
-	public class SceneManager : MonoBehaviour
+	public class SceneManager : Singleton<SceneManager>
 	{
-		private static SceneManager _instance;
-
 		public GameInfo gameInfo = new GameInfo();
-
-		public static SceneManager Instance
-		{
-			get
-			{
-				if (_instance == null)
-				{
-					_instance = FindObjectOfType(typeof(SceneManager)) as SceneManager;
-					if (_instance == null)
-						_instance = new GameObject("SceneManager").AddComponent<SceneManager>();
-				}
-				return _instance;
-			}
-		}
 
 		public bool IsSlot
 		{
@@ -144,30 +96,14 @@ namespace TALNETRO
 		public StripOnline Online;
 	}
 
-	public class ForegroundManager : MonoBehaviour
+	public class ForegroundManager : Singleton<ForegroundManager>
 	{
-		private static ForegroundManager _instance;
-
 		public StripPanel stripPanel = new StripPanel();
 		public bool isLoading;
 
 		// The popup showing now (null when none); popups opened meanwhile wait in the queue.
 		public Popup popup;
 		private Queue<Popup> _waiting = new Queue<Popup>();
-
-		public static ForegroundManager Instance
-		{
-			get
-			{
-				if (_instance == null)
-				{
-					_instance = FindObjectOfType(typeof(ForegroundManager)) as ForegroundManager;
-					if (_instance == null)
-						_instance = new GameObject("ForegroundManager").AddComponent<ForegroundManager>();
-				}
-				return _instance;
-			}
-		}
 
 		public bool isPopupShow
 		{

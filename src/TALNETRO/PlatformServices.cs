@@ -118,24 +118,8 @@ namespace TALNETRO
 		}
 	}
 
-	public class TimeManager : MonoBehaviour
+	public class TimeManager : Singleton<TimeManager>
 	{
-		private static TimeManager _instance;
-
-		public static TimeManager Instance
-		{
-			get
-			{
-				if (_instance == null)
-				{
-					_instance = FindObjectOfType(typeof(TimeManager)) as TimeManager;
-					if (_instance == null)
-						_instance = new GameObject("TimeManager").AddComponent<TimeManager>();
-				}
-				return _instance;
-			}
-		}
-
 		public void AddTimer(IEnumerator routine)
 		{
 			StartCoroutine(routine);
@@ -244,10 +228,8 @@ namespace TALNETRO
 		}
 	}
 
-	public class MiniGameProperties : MonoBehaviour
+	public class MiniGameProperties : Singleton<MiniGameProperties>
 	{
-		private static MiniGameProperties _instance;
-
 		public List<string> BannerMediation = new List<string>();
 		public bool ForcedAds = true;
 		public float AdInterval = 0f;
@@ -255,20 +237,6 @@ namespace TALNETRO
 
 		// Seconds of play since the last ad; the game adds to it while a game is played.
 		public float PlayingTimeSinceLastAd;
-
-		public static MiniGameProperties Instance
-		{
-			get
-			{
-				if (_instance == null)
-				{
-					_instance = FindObjectOfType(typeof(MiniGameProperties)) as MiniGameProperties;
-					if (_instance == null)
-						_instance = new GameObject("MiniGameProperties").AddComponent<MiniGameProperties>();
-				}
-				return _instance;
-			}
-		}
 
 		public List<string> GetBannerMediationList()
 		{

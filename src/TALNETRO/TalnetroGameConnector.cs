@@ -2,26 +2,10 @@ using UnityEngine;
 
 namespace TALNETRO
 {
-    public class TalnetroGameConnector : MonoBehaviour
+    public class TalnetroGameConnector : Singleton<TalnetroGameConnector>
     {
-        private static TalnetroGameConnector _instance;
-
         [SerializeField]
         private MiniGame.GameManager miniGameManager;
-
-        public static TalnetroGameConnector Instance
-        {
-            get
-            {
-                if (_instance == null)
-                {
-                    _instance = FindObjectOfType(typeof(TalnetroGameConnector)) as TalnetroGameConnector;
-                    if (_instance == null)
-                        _instance = new GameObject("TalnetroGameConnector").AddComponent<TalnetroGameConnector>();
-                }
-                return _instance;
-            }
-        }
 
         public MiniGame.GameManager MiniGameManager
         {
