@@ -15,7 +15,7 @@ using UnityEngine.UI;
 public static class SlingScene
 {
     public const int ROAD_TYPES = 26;
-    public const float ROAD_LENGTH = 6f;
+    public const float ROAD_LENGTH = 4f;
     public const float CAR_HEIGHT = 0.3f;
 
     private static readonly Color[] Palette =
@@ -102,7 +102,9 @@ public static class SlingScene
 
         var trailPrefab = new GameObject("Trail");
         Host.MakePrefab(trailPrefab);
-        Set(trailPrefab.AddComponent<Trail>(), "line", trailPrefab.AddComponent<LineRenderer>());
+        var trailLine = trailPrefab.AddComponent<LineRenderer>();
+        trailLine.sharedMaterial = NewMaterial("Trail", Color.white);
+        Set(trailPrefab.AddComponent<Trail>(), "line", trailLine);
 
         var roads = new List<GameObject>();
         for (int type = 0; type < ROAD_TYPES; type++)
@@ -254,7 +256,7 @@ public static class SlingScene
         Pole pole = null;
         if (type > 1 && type != 8 && type != 9 && type != 10 && type != 13)
         {
-            GameObject poleObject = Child(t, "Pole", new Vector3(type % 2 == 0 ? 3f : -3f, 0f, ROAD_LENGTH));
+            GameObject poleObject = Child(t, "Pole", new Vector3(type % 2 == 0 ? 2.5f : -2.5f, 0f, ROAD_LENGTH - 1f));
             pole = poleObject.AddComponent<Pole>();
             pole.Road = road;
             pole.startDir = Child(poleObject.transform, "StartDir").transform;
@@ -342,15 +344,15 @@ public static class SlingScene
         car.CarRigidbody.velocity = new Vector3(car.CarRigidbody.velocity.x, 0f, car.CarRigidbody.velocity.z);
     }
 
-    // The next road whose end the car has not crossed.
+    // The next road whose end trigger has not reported the car.
     public static Road NextRoad()
     {
         SlingGameManager manager = Singleton<SlingGameManager>.Instance;
         return manager.Roads == null ? null : manager.Roads.FirstOrDefault(r => Get<BoxCollider>(r, "endCollider").enabled);
     }
 
-    // The car drives through the next road: it is put on the road's end, picks up the ticket over it,
-    // and leaves each of the road's triggers, as Unity's physics would report it.
+    // The car drives through the next road: it is put on the road's end (unless already past it), picks up
+    // the ticket over it, and leaves each of the road's triggers, as Unity's physics would report it.
     public static Road Pass()
     {
         Road road = NextRoad();
@@ -358,7 +360,8 @@ public static class SlingScene
             return null;
         Car car = Singleton<SlingGameManager>.Instance.Car;
         Collider carCollider = car.GetComponent<Collider>();
-        car.transform.position = road.End.position + Vector3.up * CAR_HEIGHT;
+        if (road.End.InverseTransformPoint(car.transform.position).z < 0f)
+            car.transform.position = road.End.position + Vector3.up * CAR_HEIGHT;
         if (road.Ticket != null && road.Ticket.gameObject.activeInHierarchy)
             road.Ticket.gameObject.SendMessage("OnTriggerEnter", carCollider);
         for (int i = 0; i <= road.TriggerCount; i++)

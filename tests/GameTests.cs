@@ -372,10 +372,11 @@ public class TutorialGameTests : SceneTest
         Assert.True(Sling.TutorialPause);
         Assert.True(Sling.Car.CarRigidbody.isKinematic);
         Pole pole = Sling.Poles[0];
-        Sling.Car.transform.position = pole.Road.End.position - pole.Road.End.forward * 2f + Vector3.up * 0.3f;
+        for (int i = 0; i < 4; i++)
+            SlingScene.Pass();
         Input.SetMouseButton(0, true);
         Run(0.1f);
-        Assert.True(Sling.Car.Latched);
+        Assert.Same(pole, Sling.Car.LatchedPole);
         Assert.False(Sling.TutorialPause);
         Assert.True(RunUntil(() => Sling.CurrentTutorialStep == 1, 3f));
         Assert.False(pole.Latched);
