@@ -48,7 +48,7 @@ public static class SlingScene
         Transform strip = Child(root, "Strip").transform;
         var ticketSize = Child(strip, "TicketSize", typeof(RectTransform)).AddComponent<Text>();
         ticketSize.fontSize = 40;
-        ticketSize.text = "0";
+        ticketSize.text = Conversion.AddCommas(ScoreManager.Instance.Tickets);
         foreground.stripPanel = new StripPanel
         {
             Online = new StripOnline
