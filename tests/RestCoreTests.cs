@@ -178,7 +178,7 @@ public class RestCoreTests : RestTest
     }
 
     [Fact]
-    public void OnTheGameOverPanelACallWaits3SecondsElse10()
+    public void OnTheGameOverPanelACallWaits3SecondsTheLeaderboard5Else10()
     {
         // Accepts connections and never answers.
         var silent = new TcpListener(IPAddress.Loopback, 0);
@@ -193,10 +193,19 @@ public class RestCoreTests : RestTest
             TimeManager.Instance.AddTimer(menu.WaitForRequest());
 
             PanelManager.Instance.OpenPanel(PANEL.GAMEOVER);
+            var leaderboard = new GetCountdown(REST.ADD_USER_SCORE_LB, url);
+            bool leaderboardFailed = false;
+            leaderboard.OnCallFailed = (rest, noInternet) => leaderboardFailed = true;
+            leaderboard.Start();
+            TimeManager.Instance.AddTimer(leaderboard.WaitForRequest());
+
             Send(new GetCountdown(REST.GET_CURRENT_COUNTDOWN, url), () => false, 2.8f);
             Assert.Null(Result);
             Assert.True(RunUntil(() => Result != null, 0.6f));
             Assert.Equal("FAILED True", Result);
+            Run(1.4f);
+            Assert.False(leaderboardFailed);
+            Assert.True(RunUntil(() => leaderboardFailed, 0.6f));
             Assert.False(menuFailed);
         }
         finally
