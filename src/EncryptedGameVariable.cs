@@ -27,16 +27,7 @@ public class EncryptedGameVariable
 
     public int GetDecryptedInt
     {
-        get
-        {
-            if (type == ENCRYPTTYPE.FLOAT)
-                return (int)GetDecryptedFloat;
-            string text = Decrypted();
-            int value;
-            if (int.TryParse(text, NumberStyles.Integer, CultureInfo.InvariantCulture, out value))
-                return value;
-            return (int)ParseFloat(text);
-        }
+        get { return type == ENCRYPTTYPE.INT ? int.Parse(Decrypted(), CultureInfo.InvariantCulture) : (int)GetDecryptedFloat; }
     }
 
     public float GetDecryptedFloat

@@ -63,17 +63,7 @@ namespace TALNETRO
 
 	public class ScoreManager
 	{
-		private static ScoreManager _instance;
-
-		public static ScoreManager Instance
-		{
-			get
-			{
-				if (_instance == null)
-					_instance = new ScoreManager();
-				return _instance;
-			}
-		}
+		public static readonly ScoreManager Instance = new ScoreManager();
 
 		// The player's ticket balance.
 		public long Tickets
@@ -102,20 +92,10 @@ namespace TALNETRO
 
 	public class Pots
 	{
-		private static Pots _instance;
-
 		public Pot CurrentPot = new Pot();
 		public long AvgTicket;
 
-		public static Pots Instance
-		{
-			get
-			{
-				if (_instance == null)
-					_instance = new Pots();
-				return _instance;
-			}
-		}
+		public static readonly Pots Instance = new Pots();
 	}
 
 	public class TimeManager : Singleton<TimeManager>
@@ -133,25 +113,13 @@ namespace TALNETRO
 
 	public class FacebookManager
 	{
-		private static FacebookManager _instance;
-
-		public static FacebookManager Instance
-		{
-			get
-			{
-				if (_instance == null)
-					_instance = new FacebookManager();
-				return _instance;
-			}
-		}
+		public static readonly FacebookManager Instance = new FacebookManager();
 
 		// The Facebook session expired: sign out and send the player to the login choice.
 		public void FBTokenExpiration(bool isSwitching = false)
 		{
 			FB.LogOut();
-			AccessToken.CurrentAccessToken = null;
-			NetworkID.DeleteID("BigTimeUserID");
-			NetworkID.DeleteID("BigTimeUserAccessToken");
+			NetworkCommunication.Instance.ResetAllData(true);
 
 			if (PlatformPanelManager.Instance.currentScene == SCENE.MAIN)
 			{
@@ -186,19 +154,9 @@ namespace TALNETRO
 
 	public class TalnetroAdsManager
 	{
-		private static TalnetroAdsManager _instance;
-
 		public List<string> AdIds = new List<string>();
 
-		public static TalnetroAdsManager Instance
-		{
-			get
-			{
-				if (_instance == null)
-					_instance = new TalnetroAdsManager();
-				return _instance;
-			}
-		}
+		public static readonly TalnetroAdsManager Instance = new TalnetroAdsManager();
 
 		public string GetAdIdsStringList()
 		{
@@ -208,19 +166,9 @@ namespace TALNETRO
 
 	public class TalnetroFreeStuffManager
 	{
-		private static TalnetroFreeStuffManager _instance;
-
 		public List<string> Ids = new List<string>();
 
-		public static TalnetroFreeStuffManager Instance
-		{
-			get
-			{
-				if (_instance == null)
-					_instance = new TalnetroFreeStuffManager();
-				return _instance;
-			}
-		}
+		public static readonly TalnetroFreeStuffManager Instance = new TalnetroFreeStuffManager();
 
 		public string GetIdsStringList()
 		{
