@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Threading;
 using GameServerStandIn;
 using TALNETRO;
 using UnityEngine;
@@ -14,6 +15,13 @@ public abstract class SceneTest : IDisposable
     protected SlingGameManager Sling;
     protected readonly List<string> Logs = new List<string>();
     private readonly string _prefs = Path.Combine(Path.GetTempPath(), "bigtime-test-" + Guid.NewGuid() + ".json");
+
+    // The test thread drives the game loop and sleeps to keep pace with the clock while a request waits;
+    // the server stand-in and the requests run on pool threads, which must not starve on a 2-core machine.
+    static SceneTest()
+    {
+        ThreadPool.SetMinThreads(16, 16);
+    }
 
     protected SceneTest(bool buildScene = true)
     {
