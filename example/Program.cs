@@ -30,21 +30,45 @@ public static class Program
                 string argument = words.Length > 1 ? words[1] : string.Empty;
                 switch (words[0])
                 {
-                    case "wait": Wait(float.Parse(argument, CultureInfo.InvariantCulture)); continue;
+                    case "wait":
+                        if (!float.TryParse(argument, NumberStyles.Float, CultureInfo.InvariantCulture, out float seconds))
+                            goto default;
+                        Wait(seconds);
+                        continue;
                     case "press": Input.SetMouseButton(0, true); break;
                     case "release": Input.SetMouseButton(0, false); break;
-                    case "key": Input.SetKeyDown((KeyCode)Enum.Parse(typeof(KeyCode), argument.ToUpperInvariant())); break;
+                    case "key":
+                        if (!Enum.TryParse(argument, true, out KeyCode key) || !Enum.IsDefined(typeof(KeyCode), key))
+                            goto default;
+                        if (words.Length > 2)
+                        {
+                            // Key L sets the level from Lvl, which a developer sets in the inspector first.
+                            if (key != KeyCode.L || !int.TryParse(words[2], out int level))
+                                goto default;
+                            sling.Lvl = level;
+                        }
+                        Input.SetKeyDown(key);
+                        break;
                     case "start": sling.StartGame(); break;
-                    case "restart": sling.RestartGame(); break;
-                    case "quit": sling.QuitGame(); break;
-                    case "pass": SlingScene.Pass(); break;
+                    // The game-over panel's buttons close it before the call.
+                    case "restart": PanelManager.Instance.OpenPanel(PANEL.NONE); sling.RestartGame(); break;
+                    case "quit": PanelManager.Instance.OpenPanel(PANEL.NONE); sling.QuitGame(); break;
+                    case "pass": Wait(SlingScene.DriveTime()); SlingScene.Pass(); break;
                     case "crash": SlingScene.Crash(); break;
                     case "ok": ForegroundManager.Instance.ClickOk(); break;
                     case "cancel": ForegroundManager.Instance.ClickCancel(); break;
-                    case "panel": PanelManager.Instance.OpenPanel((PANEL)Enum.Parse(typeof(PANEL), argument.ToUpperInvariant())); break;
-                    case "character": sling.CurrentCharacterIndex = int.Parse(argument); break;
+                    case "panel":
+                        if (!Enum.TryParse(argument, true, out PANEL panel) || !Enum.IsDefined(typeof(PANEL), panel))
+                            goto default;
+                        PanelManager.Instance.OpenPanel(panel);
+                        break;
+                    case "character":
+                        if (!int.TryParse(argument, out int character) || character < 0 || character >= SlingScene.CHARACTERS)
+                            goto default;
+                        sling.CurrentCharacterIndex = character;
+                        break;
                     case "state": Console.WriteLine(SlingScene.State()); continue;
-                    default: Console.WriteLine("commands: wait <seconds>, press, release, key <L|S|X|C>, start, restart, quit, pass, crash, ok, cancel, panel <NAME>, character <index>, state"); continue;
+                    default: Console.WriteLine("commands: wait <seconds>, press, release, key <L|S|X|C> (key L <level>), start, restart, quit, pass, crash, ok, cancel, panel <NAME>, character <0-2>, state"); continue;
                 }
                 Wait(FRAME);
             }

@@ -17,6 +17,7 @@ public static class SlingScene
     public const int ROAD_TYPES = 26;
     public const float ROAD_LENGTH = 4f;
     public const float CAR_HEIGHT = 0.3f;
+    public const int CHARACTERS = 3;
 
     private static readonly Color[] Palette =
     {
@@ -169,7 +170,7 @@ public static class SlingScene
         }
 
         characterModels = new List<GameObject>();
-        var models = new Car.Models[3];
+        var models = new Car.Models[CHARACTERS];
         for (int i = 0; i < models.Length; i++)
         {
             GameObject model = Child(mesh.transform, "Character" + i);
@@ -351,6 +352,12 @@ public static class SlingScene
         return manager.Roads == null ? null : manager.Roads.FirstOrDefault(r => Get<BoxCollider>(r, "endCollider").enabled);
     }
 
+    // How long the car takes to drive a road at its speed.
+    public static float DriveTime()
+    {
+        return ROAD_LENGTH / Singleton<SlingGameManager>.Instance.Car.MaxSpeed;
+    }
+
     // The car drives through the next road: it is put on the road's end (unless already past it), picks up
     // the ticket over it, and leaves each of the road's triggers, as Unity's physics would report it.
     public static Road Pass()
@@ -385,11 +392,11 @@ public static class SlingScene
         SlingGameManager manager = Singleton<SlingGameManager>.Instance;
         Car car = manager.Car;
         Popup popup = ForegroundManager.Instance.isPopupShow ? ForegroundManager.Instance.popup : null;
-        return string.Format("state {0} | level {1} | progress {2:0.00} | tickets {3:0.0} | roads {4} laid, {5} complete | poles {6} | latched {7} | drifting {8} | streak {9} | star power {10} | panel {11} | popup {12} | balance {13}",
+        return string.Format("state {0} | level {1} | progress {2:0.00} | tickets {3:0.0} | roads {4} laid, {5} complete | poles {6} | latched {7} | drifting {8} | streak {9} | star power {10} | panel {11} | popup {12} | balance {13} | character {14}",
             manager.GameState, manager.CurrentLevel.GetDecryptedInt, manager.PercentComplete, manager.CurrentTickets.GetDecryptedFloat,
             manager.Roads.Count, manager.RoadsComplete, manager.Poles.Count, car.Latched, car.Drifting, manager.Perfect.Streak,
             car.starPower, PanelManager.Instance.type, popup == null ? "none" : popup.type + " \"" + popup.text + "\"",
-            ForegroundManager.Instance.stripPanel.Online.ticketSize.text);
+            ForegroundManager.Instance.stripPanel.Online.ticketSize.text, manager.CurrentCharacterIndex);
     }
 
     private static Vector3 Flat(Vector3 v)

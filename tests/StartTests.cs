@@ -10,16 +10,18 @@ public class StartTests : SceneTest
         Assert.Equal(SlingGameManager.GameStates.Prepare, Sling.GameState);
         Assert.True(Sling.Roads.Count > 20);
 
+        // The start's pass: the car drives the road at its speed, then leaves it; typed back to back from the start.
         Sling.StartGame();
-        Run(3f);
-        Assert.Equal(SlingGameManager.GameStates.Playing, Sling.GameState);
-        int laid = Sling.Roads.Count;
-        Assert.True(laid > 5);
         int complete = Sling.RoadsComplete;
-        SlingScene.Pass();
-        SlingScene.Pass();
-        Assert.Equal(complete + 2, Sling.RoadsComplete);
-        Assert.True(Sling.PercentComplete > 0f);
+        for (int i = 0; i < 14; i++)
+        {
+            Run(SlingScene.DriveTime());
+            SlingScene.Pass();
+        }
+        Assert.Equal(SlingGameManager.GameStates.Playing, Sling.GameState);
+        Assert.Equal(complete + 14, Sling.RoadsComplete);
+        Assert.InRange(Sling.PercentComplete, 0.01f, 1f);
+        Assert.DoesNotContain(Logs, l => l.Contains("Exception"));
 
         SlingScene.Crash();
         Run(3f);
@@ -30,7 +32,7 @@ public class StartTests : SceneTest
         Sling.RestartGame();
         Run(2f);
         Assert.Equal(SlingGameManager.GameStates.Playing, Sling.GameState);
-        Assert.True(Sling.RoadsComplete < complete + 2);
+        Assert.True(Sling.RoadsComplete < complete + 14);
 
         Sling.QuitGame();
         Run(2f);
