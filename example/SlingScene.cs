@@ -32,18 +32,19 @@ public static class SlingScene
     {
         var platform = new GameObject("Platform");
         platform.SetActive(false);
-        BuildPlatform(platform.transform);
+        TALNETRO.MiniGame.GameManager gameManager = BuildPlatform(platform.transform);
 
         var game = new GameObject("Sling");
         game.SetActive(false);
         SlingGameManager manager = BuildGame(game.transform);
+        manager.GameManager = gameManager;
 
         platform.SetActive(true);
         game.SetActive(true);
         return manager;
     }
 
-    private static void BuildPlatform(Transform root)
+    private static TALNETRO.MiniGame.GameManager BuildPlatform(Transform root)
     {
         var foreground = Child(root, "ForegroundManager").AddComponent<ForegroundManager>();
         Transform strip = Child(root, "Strip").transform;
@@ -70,12 +71,14 @@ public static class SlingScene
 
         GameObject mediator = Child(root, "AdMediator");
         Child(mediator.transform, "IronSource").AddComponent<BTAdsSuperSonic>().Provider = AdProviders.SuperSonicAds;
+        Child(mediator.transform, "AdMob").AddComponent<BTAdsAdMob>().Provider = AdProviders.AdMob;
         mediator.AddComponent<AdMediator>();
 
         // Created before the game's objects: its Start loads the saved level before SlingGameManager.Start.
         GameObject connector = Child(root, "TalnetroGameConnector");
         var gameManager = connector.AddComponent<TALNETRO.MiniGame.GameManager>();
         Set(connector.AddComponent<TalnetroGameConnector>(), "miniGameManager", gameManager);
+        return gameManager;
     }
 
     private static SlingGameManager BuildGame(Transform root)

@@ -14,7 +14,6 @@ public static class AudioManager
     {
         public string Path;
         public SoundType Type;
-        public float Volume;
     }
 
     private static readonly List<Sound> loops = new List<Sound>();
@@ -31,17 +30,13 @@ public static class AudioManager
 
     public static void PlayLoop(string path, SoundType type, float volume = 1f, bool restart = false, float fadeIn = 0f)
     {
-        Sound sound = loops.Find(s => s.Path == path && s.Type == type);
-        if (sound == null)
-        {
-            // One music loop at a time.
-            if (type == SoundType.MUSIC)
-                loops.RemoveAll(s => s.Type == SoundType.MUSIC);
-            sound = new Sound { Path = path, Type = type };
-            loops.Add(sound);
-            Debug.Log("AudioManager: loop " + path);
-        }
-        sound.Volume = volume;
+        if (IsPlaying(path, type))
+            return;
+        // One music loop at a time.
+        if (type == SoundType.MUSIC)
+            loops.RemoveAll(s => s.Type == SoundType.MUSIC);
+        loops.Add(new Sound { Path = path, Type = type });
+        Debug.Log("AudioManager: loop " + path);
     }
 
     public static void StopSound(string name)

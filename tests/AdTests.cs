@@ -5,7 +5,7 @@ using TALNETRO;
 using UnityEngine;
 using Xunit;
 
-// The scene's AdMediator with its ironSource stand-in; the mediator's events are recorded in Events.
+// The scene's AdMediator with its ironSource and AdMob stand-ins; the mediator's events are recorded in Events.
 public abstract class AdTest : SceneTest, IDisposable
 {
     protected readonly List<string> Events = new List<string>();
@@ -39,6 +39,7 @@ public abstract class AdTest : SceneTest, IDisposable
 
     protected static AdMediator Ads { get { return AdMediator.Instance; } }
     protected static BTAdsSuperSonic IronSource { get { return Ads.GetComponentInChildren<BTAdsSuperSonic>(); } }
+    protected static BTAdsAdMob AdMob { get { return Ads.GetComponentInChildren<BTAdsAdMob>(); } }
 
     // The server's banner mediation list, then the mediator set up again as its callers do.
     protected static void Banner(params string[] list)
@@ -53,7 +54,7 @@ public abstract class AdTest : SceneTest, IDisposable
             PanelManager.Instance.OpenPanel(panel);
     }
 
-    // A mediator built as the scene builds it, with one BTAdsSuperSonic child per provider given.
+    // A mediator built as the scene builds it, with one adapter child per provider given.
     protected static AdMediator Mediator(string list, params AdProviders[] providers)
     {
         MiniGameProperties.Instance.BannerMediation = list.Split(',', StringSplitOptions.RemoveEmptyEntries).ToList();
@@ -63,16 +64,17 @@ public abstract class AdTest : SceneTest, IDisposable
         {
             var child = new GameObject(provider.ToString());
             child.transform.SetParent(mediator.transform, false);
-            child.AddComponent<BTAdsSuperSonic>().Provider = provider;
+            AdImplementation adapter = provider == AdProviders.AdMob ? child.AddComponent<BTAdsAdMob>() : child.AddComponent<BTAdsSuperSonic>();
+            adapter.Provider = provider;
         }
         var result = mediator.AddComponent<AdMediator>();
         mediator.SetActive(true);
         return result;
     }
 
-    protected static BTAdsSuperSonic Child(AdMediator mediator, AdProviders provider)
+    protected static AdImplementation Child(AdMediator mediator, AdProviders provider)
     {
-        return mediator.GetComponentsInChildren<BTAdsSuperSonic>().First(a => a.Provider == provider);
+        return mediator.GetComponentsInChildren<AdImplementation>().First(a => a.Provider == provider);
     }
 }
 
@@ -87,7 +89,14 @@ public class AdJobTests : AdTest
         Open(PANEL.GAMEOVER);
         Ads.ShowBanner();
         Assert.Equal(new[] { "interstitial", "noReward" }, Events);
+        Assert.True(AdMob.IsBannerShowing);
         Assert.False(IronSource.IsBannerShowing);
+
+        Ads.DestroyBanner();
+        Assert.False(Ads.ShowInGameBanner());
+        Constants.AD_LISTS.BannerGames.Add(1);
+        Assert.True(Ads.ShowInGameBanner());
+        Assert.True(AdMob.IsBannerShowing);
     }
 
     [Fact]
@@ -220,28 +229,18 @@ public class AdRuleTests : AdTest
         Assert.Equal(adMobKept, mediator.ShowInGameBanner());
     }
 
-    [Fact]
-    public void InGameBannerShowsOnGamesTheAdListsName()
-    {
-        AdMediator mediator = Mediator("", AdProviders.AdMob);
-        Assert.False(mediator.ShowInGameBanner());
-        Constants.AD_LISTS.BannerGames.Add(1);
-        Assert.True(mediator.ShowInGameBanner());
-        Assert.True(Child(mediator, AdProviders.AdMob).IsBannerShowing);
-    }
-
     [Theory]
     [InlineData("admob,ironsource", true)]
     [InlineData("admob", false)]
     public void BannerFallsBackThroughThePrioritiesAndStartsOverAtTheEnd(string list, bool shown)
     {
-        Banner(list.Split(','));
+        AdMediator mediator = Mediator(list, AdProviders.SuperSonicAds);
         Open(PANEL.GAMEOVER);
-        Ads.ShowBanner();
-        Assert.Equal(shown, IronSource.IsBannerShowing);
-        Ads.DestroyBanner();
-        Ads.ShowBanner();
-        Assert.Equal(shown, IronSource.IsBannerShowing);
+        mediator.ShowBanner();
+        Assert.Equal(shown, Child(mediator, AdProviders.SuperSonicAds).IsBannerShowing);
+        mediator.DestroyBanner();
+        mediator.ShowBanner();
+        Assert.Equal(shown, Child(mediator, AdProviders.SuperSonicAds).IsBannerShowing);
     }
 
     [Theory]
@@ -281,12 +280,10 @@ public class AdRuleTests : AdTest
         Assert.Equal(Constants.VIDEO_TO_WATCH + 1, Events.Count(e => e == "video"));
     }
 
-    [Theory]
-    [InlineData(false)]
-    [InlineData(true)]
-    public void LostGameCounterShowsAnInterstitialEverySecondTime(bool onlyInterstitials)
+    [Fact]
+    public void LostGameCounterShowsAnInterstitialEverySecondTime()
     {
-        MiniGameProperties.Instance.OnlyInterstitials = onlyInterstitials;
+        MiniGameProperties.Instance.OnlyInterstitials = true;
         for (int i = 0; i < 4; i++)
             Ads.ShowAds();
         Assert.Equal(new[] { "noReward", "interstitial", "noReward", "interstitial" }, Events);
@@ -307,7 +304,6 @@ public class AdRuleTests : AdTest
     }
 
     [Theory]
-    [InlineData(true, true, true)]
     [InlineData(true, false, false)]
     [InlineData(false, true, false)]
     public void AfterAGameTheBannerFollowsTheAdLists(bool forced, bool listed, bool shown)

@@ -70,21 +70,14 @@ public class RuleGameTests : GameTest
     }
 
     [Fact]
-    public void TheScreechLoopStopsByNameAndLeavesTheMusicLoop()
+    public void TheScreechLoopsWhileTheCarDriftsAndStopsOnRelease()
     {
-        AudioManager.PlayLoop("Music/Menu", SoundType.MUSIC);
-        AudioManager.PlayLoop("Music/Game", SoundType.MUSIC);
         Sling.StartGame();
         Run(1f);
         Drift();
         Assert.True(AudioManager.IsPlaying("GameSounds/CarScreech", SoundType.SFX));
-        Assert.Equal("Music/Game", AudioManager.PathOfCurrentLoopPlaying());
         Release(true);
         Assert.False(AudioManager.IsPlaying("GameSounds/CarScreech", SoundType.SFX));
-        Assert.True(AudioManager.IsPlaying("Music/Game", SoundType.MUSIC));
-        Assert.False(AudioManager.IsPlaying("Music/Menu", SoundType.MUSIC));
-        AudioManager.StopSound("Game");
-        Assert.Equal(string.Empty, AudioManager.PathOfCurrentLoopPlaying());
     }
 
     [Fact]

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Security.Cryptography;
 using System.Text;
 
@@ -20,7 +21,10 @@ namespace TALNETRO
 				string id = password + "\n" + salt;
 				if (!_derived.TryGetValue(id, out bytes))
 				{
-					bytes = Rfc2898DeriveBytes.Pbkdf2(password, Encoding.UTF8.GetBytes(salt), ITERATIONS, HashAlgorithmName.SHA256, 48);
+					using (Rfc2898DeriveBytes derive = new Rfc2898DeriveBytes(password, Encoding.UTF8.GetBytes(salt), ITERATIONS, HashAlgorithmName.SHA256))
+					{
+						bytes = derive.GetBytes(48);
+					}
 					_derived[id] = bytes;
 				}
 			}
@@ -28,8 +32,8 @@ namespace TALNETRO
 			Aes aes = Aes.Create();
 			aes.Mode = CipherMode.CBC;
 			aes.Padding = PaddingMode.PKCS7;
-			aes.Key = bytes[0..32];
-			aes.IV = bytes[32..48];
+			aes.Key = bytes.Take(32).ToArray();
+			aes.IV = bytes.Skip(32).ToArray();
 			return aes;
 		}
 
@@ -73,6 +77,12 @@ public static class MD5Core
 {
 	public static string GetHashString(string text)
 	{
-		return Convert.ToHexString(MD5.HashData(Encoding.UTF8.GetBytes(text)));
+		byte[] data = MD5.Create().ComputeHash(Encoding.UTF8.GetBytes(text));
+		StringBuilder sBuilder = new StringBuilder();
+		for (int i = 0; i < data.Length; i++)
+		{
+			sBuilder.Append(data[i].ToString("x2"));
+		}
+		return sBuilder.ToString();
 	}
 }

@@ -14,8 +14,6 @@ namespace TALNETRO.MiniGame
         private void Start()
         {
             SlingGameManager sling = Singleton<SlingGameManager>.Instance;
-            if (sling.GameManager == null)
-                sling.GameManager = this;
             sling.CurrentLevel.EncryptedVariable = PlayerPrefs.GetInt(LEVEL_KEY, 1).ToString();
             TutorialComplete = PlayerPrefs.GetInt(TUTORIAL_KEY, 0) == 1;
             sling.CurrentCharacterIndex = 0;
