@@ -255,7 +255,7 @@ public class Road : MonoBehaviour
         Faded = Height > Singleton<SlingGameManager>.Instance.Height;
         float startTime = Time.time;
         float percent = 0f;
-        Vector3 startPos = transform.position;
+        Vector3 startPos = meshesTransform.position;
         Vector3 endPos = meshesTransform.position + new Vector3(0f, 12f * (Height < Singleton<SlingGameManager>.Instance.Height ? -1f : 1f), 0f);
         while (percent < 1f && Singleton<SlingGameManager>.Instance.GameState == SlingGameManager.GameStates.Playing)
         {

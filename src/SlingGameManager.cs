@@ -1248,7 +1248,7 @@ public class SlingGameManager : Singleton<SlingGameManager>
             doNotUseRoads[22] = Mathf.Clamp((100) - level, 0, BOOST_INTERVAL);
             break;
          case 23:
-            doNotUseRoads[23] = Mathf.Clamp((100) - level, 10, BOOST_INTERVAL);
+            doNotUseRoads[23] = Mathf.Clamp((100) - level, 0, BOOST_INTERVAL);
             break;
          case 11:
             doNotUseRoads[11] = Mathf.Clamp((150) - level, 0, BOOST_INTERVAL);

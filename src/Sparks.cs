@@ -9,11 +9,13 @@ public class Sparks : MonoBehaviour
     private ParticleSystem particles;
 
     private bool dead;
+    private int walls;
 
     private void OnTriggerEnter(Collider other)
     {
         if (!dead && other.tag.Equals("Wall"))
         {
+            walls++;
             Sparking = true;
             particles.Play();
         }
@@ -21,8 +23,9 @@ public class Sparks : MonoBehaviour
 
     private void OnTriggerExit(Collider other)
     {
-        if (other.tag.Equals("Wall"))
+        if (other.tag.Equals("Wall") && --walls <= 0)
         {
+            walls = 0;
             Sparking = false;
             particles.Stop();
         }
@@ -31,6 +34,7 @@ public class Sparks : MonoBehaviour
     public void Reset()
     {
         dead = false;
+        walls = 0;
         Sparking = false;
         particles.Stop();
     }
@@ -38,6 +42,7 @@ public class Sparks : MonoBehaviour
     public void Die()
     {
         dead = true;
+        walls = 0;
         Sparking = false;
         particles.Stop();
     }

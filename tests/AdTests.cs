@@ -140,6 +140,11 @@ public class AdJobTests : AdTest
         Ads.ShowSpecialGameCurrencyVideo(10);
         Assert.Equal(new[] { "noReward", "noReward" }, Events);
         Assert.Equal(1, PlayerPrefs.GetInt("BigTimeVideosWatchedToday", 0));
+
+        IronSource.Initialize(); // ready again: the failed special video is not the one that ends now
+        Events.Clear();
+        Ads.ShowVideo();
+        Assert.Equal(new[] { "noReward" }, Events);
     }
 
     [Fact]
@@ -260,13 +265,13 @@ public class AdRuleTests : AdTest
     }
 
     [Fact]
-    public void InGameInterstitialWithoutAProviderFailsEachTime()
+    public void InterstitialWithoutAProviderFailsOrEndsEachTime()
     {
         AdMediator mediator = Mediator("");
         mediator.ShowInGameInterstitial();
         mediator.ShowInterstitial();
         mediator.ShowInGameInterstitial();
-        Assert.Equal(new[] { "inGameFailed", "inGameFailed" }, Events);
+        Assert.Equal(new[] { "inGameFailed", "interstitial", "inGameFailed" }, Events);
     }
 
     [Fact]

@@ -36,7 +36,7 @@ public class RuleGameTests : GameTest
                 Assert.True(Gate[type] <= level, "type " + type + " at level " + level);
                 if (Cooldown.ContainsKey(type) && last.ContainsKey(type))
                 {
-                    int cooldown = Mathf.Clamp(Cooldown[type] - level, type == 23 ? 10 : 0, 40);
+                    int cooldown = Mathf.Clamp(Cooldown[type] - level, 0, 40);
                     Assert.True(pick - last[type] > Mathf.Max(cooldown, 1), "type " + type + " again after " + (pick - last[type]) + " at level " + level);
                 }
                 last[type] = pick;

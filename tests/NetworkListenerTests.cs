@@ -9,18 +9,19 @@ public class NetworkListenerTests : RestTest
     int Checks => Logs.Count(l => l.StartsWith("isConnectedCallback"));
 
     [Fact]
-    public void EveryTenSecondsInTheMainSceneItAsksTheServer()
+    public void AsItWakesAndEveryTenSecondsInTheMainSceneItAsksTheServer()
     {
         Application.internetReachability = NetworkReachability.NotReachable; // only the server's answer says connected
-        Run(9.5f);
-        Assert.Equal(0, Checks);
-        Assert.True(RunUntil(() => Checks == 1, 2f));
+        Assert.True(RunUntil(() => Checks == 1, 1f));
+        Run(9f);
+        Assert.Equal(1, Checks);
+        Assert.True(RunUntil(() => Checks == 2, 2f));
         Assert.Contains("isConnectedCallback Setting _connected to True", Logs);
         Assert.False(Strip.noConnectionAlert1.activeSelf);
 
         PlatformPanelManager.Instance.currentScene = SCENE.GAME;
         Run(11f);
-        Assert.Equal(1, Checks);
+        Assert.Equal(2, Checks);
     }
 
     [Fact]

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Security.Cryptography;
 using System.Text;
 using Facebook.Unity;
@@ -334,6 +335,9 @@ public class RestCallTests : RestTest
             Assert.StartsWith("OK {", Result);
             Assert.Equal(ids, Form(path)[field]);
             FailsQuietly(call, path);
+            Server.Answer(path, 200, 3);
+            Send(call());
+            Assert.Equal("FAILED False", Result);
         }
         TalnetroFreeStuffManager.Instance.Ids = new List<string>();
         TalnetroAdsManager.Instance.AdIds = new List<string>();
@@ -349,6 +353,23 @@ public class RestCallTests : RestTest
         Assert.Equal(42, Pots.Instance.AvgTicket);
         Assert.Equal("pot5", Form("avg")["potName"]);
         FailsQuietly(() => new GetAvgTickets(REST.GET_AVG_TICKETS, U("avg")), "avg");
+
+        CultureInfo culture = CultureInfo.CurrentCulture;
+        CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+        try
+        {
+            foreach (string number in new[] { "41.6", "\"41.6\"" })
+            {
+                Server.Answer("avg", 200, 0, number);
+                Send(new GetAvgTickets(REST.GET_AVG_TICKETS, U("avg")));
+                Assert.Equal("OK 41.6", Result);
+                Assert.Equal(42, Pots.Instance.AvgTicket);
+            }
+        }
+        finally
+        {
+            CultureInfo.CurrentCulture = culture;
+        }
     }
 
     [Fact]
@@ -364,7 +385,7 @@ public class RestCallTests : RestTest
     public void SocialTextSetsTheTextsAndItsMessagesCreditTicketsAndOpenLinks()
     {
         Server.Answer("social", 200, 0, "{\"dtext\":[{\"name\":\"Facebook\",\"text\":\"fb says\"},{\"name\":\"TWITTER\",\"text\":\"tw says\"}]," +
-            "\"umessages\":[{\"popup\":true,\"reward\":1500},{\"popup\":true,\"reward\":0,\"message\":\"Hi\",\"subject\":\"News\",\"buttonLink\":\"https://x.example/\"}]}");
+            "\"umessages\":[{\"popup\":false,\"message\":\"not a popup\"},{\"popup\":true,\"reward\":1500},{\"popup\":true,\"reward\":0,\"message\":\"Hi\",\"subject\":\"News\",\"buttonLink\":\"https://x.example/\"}]}");
         Send(new SocialText(REST.SOCIAL_TEXT, U("social")));
         Assert.Equal("user1", Form("social")["userId"]);
         Assert.Equal(("fb says", "tw says"), (Constants.FACEBOOK_TEXT, Constants.TWITTER_TEXT));
@@ -380,6 +401,10 @@ public class RestCallTests : RestTest
         Server.Answer("social", 200, 0, "[{\"name\":\"facebook\",\"text\":\"plain\"}]");
         Send(new SocialText(REST.SOCIAL_TEXT, U("social")));
         Assert.Equal("plain", Constants.FACEBOOK_TEXT);
+        Server.Answer("social", 200, 0, "{\"dtext\":[{\"name\":\"facebook\",\"text\":\"no messages\"}]}");
+        Send(new SocialText(REST.SOCIAL_TEXT, U("social")));
+        Assert.StartsWith("OK {", Result);
+        Assert.Equal("no messages", Constants.FACEBOOK_TEXT);
         FailsQuietly(() => new SocialText(REST.SOCIAL_TEXT, U("social")), "social");
     }
 

@@ -23,6 +23,10 @@ namespace LanlaTix
                     OnCallSucceed(_restType, _responseData);
                 }
             }
+            else
+            {
+                RetryCall();
+            }
         }
 
         protected override void ResponseStatus412()

@@ -31,7 +31,7 @@ namespace LanlaTix
 		protected string _responseData;
 		protected long _timeStamp;
 
-		protected static string _params;
+		protected string _params;
 
 		public Action<REST, string> OnCallSucceed;
 		public Action<REST, bool> OnCallFailed;
@@ -218,13 +218,19 @@ namespace LanlaTix
 
 			if (responseRaw != null && responseRaw != string.Empty)
 			{
-				object[] objArr = JsonConvert.DeserializeObject<object[]>(responseRaw);
-				if (objArr.Length > 0)
-					_responseCode = JsonConvert.DeserializeObject<CodeSection>(objArr[0].ToString()).code;
-				if (objArr.Length > 1)
-					_responseData = objArr[1].ToString();
-				if (objArr.Length > 2)
-					_timeStamp = long.Parse(objArr[objArr.Length - 1].ToString());
+				try
+				{
+					object[] objArr = JsonConvert.DeserializeObject<object[]>(responseRaw);
+					if (objArr.Length > 0)
+						_responseCode = JsonConvert.DeserializeObject<CodeSection>(objArr[0].ToString()).code;
+					if (objArr.Length > 1)
+						_responseData = Convert.ToString(objArr[1], System.Globalization.CultureInfo.InvariantCulture);
+					if (objArr.Length > 2)
+						_timeStamp = long.Parse(objArr[objArr.Length - 1].ToString());
+				}
+				catch (JsonException)
+				{
+				}
 			}
 
 			StopRequest();

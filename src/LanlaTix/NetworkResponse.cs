@@ -134,6 +134,10 @@ namespace LanlaTix
 			{
 				OnCallSucceed(_restType, _responseData);
 			}
+			else if (_responseCode != 0)
+			{
+				RetryCall();
+			}
 		}
 
 		protected override void ResponseStatus412()

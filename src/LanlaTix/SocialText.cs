@@ -37,7 +37,7 @@ namespace LanlaTix
 					
 					//Set Text
 					SetSocialText( textInfos.dtext );
-					if ( textInfos.umessages.Length > 0 )
+					if ( textInfos.umessages != null && textInfos.umessages.Length > 0 )
 					{
 						int count = 0;
 						CheckPopup( textInfos.umessages, count );
@@ -108,6 +108,15 @@ namespace LanlaTix
 						},
 						TextAnchor.UpperCenter
 					);
+				}
+			}
+			else
+			{
+				count ++;
+
+				if ( count < msgInfos.Length )
+				{
+					CheckPopup( msgInfos, count );
 				}
 			}
 		}

@@ -29,7 +29,7 @@ namespace LanlaTix
         {
             if (_responseCode == 0)
             {
-                long responseNum = Mathf.RoundToInt(float.Parse(_responseData));
+                long responseNum = Mathf.RoundToInt(float.Parse(_responseData, System.Globalization.CultureInfo.InvariantCulture));
 
                 Pots.Instance.AvgTicket = responseNum;
                 if (OnCallSucceed != null)

@@ -659,6 +659,10 @@ namespace TALNETRO
                     onInGameInterstitialFailed();
                 }
             }
+            else if (onInterstitialFinished != null)
+            {
+                onInterstitialFinished();
+            }
         }
 
         /// <summary>
@@ -666,6 +670,7 @@ namespace TALNETRO
         /// </summary>
         public void VideoAdDidFailed()
         {
+            _specialInGameVideo = false;
             if (onVideoFinishedNoReward != null)
             {
                 onVideoFinishedNoReward();

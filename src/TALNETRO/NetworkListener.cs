@@ -37,7 +37,7 @@ namespace TALNETRO
 		private void Awake()
 		{
 			_connected = true;
-			_nextListen = networkCheckInterval;
+			_nextListen = 0f;
 
 			DontDestroyOnLoad(gameObject);
 			CheckConnection();
