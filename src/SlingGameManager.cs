@@ -228,102 +228,102 @@ public class SlingGameManager : Singleton<SlingGameManager>
          trail.Free();
       }
 
-      Road prefab;
+      Road road;
       for (int i = 0; i < ACTIVE_ROADS; i++)
       {
-         prefab = Instantiate(prefabRoads[0], rootFreeRoads).GetComponent<Road>();
-         FreeRoads.Add(prefab);
+         road = Instantiate(prefabRoads[0], rootFreeRoads).GetComponent<Road>();
+         FreeRoads.Add(road);
       }
 
       for (int i = 0; i < 2; i++)
       {
-         prefab = Instantiate(prefabRoads[8], rootFreeRoads).GetComponent<Road>();
-         FreeRoads.Add(prefab);
+         road = Instantiate(prefabRoads[8], rootFreeRoads).GetComponent<Road>();
+         FreeRoads.Add(road);
 
-         prefab = Instantiate(prefabRoads[9], rootFreeRoads).GetComponent<Road>();
-         FreeRoads.Add(prefab);
+         road = Instantiate(prefabRoads[9], rootFreeRoads).GetComponent<Road>();
+         FreeRoads.Add(road);
 
-         prefab = Instantiate(prefabRoads[11], rootFreeRoads).GetComponent<Road>();
-         FreeRoads.Add(prefab);
+         road = Instantiate(prefabRoads[11], rootFreeRoads).GetComponent<Road>();
+         FreeRoads.Add(road);
 
-         prefab = Instantiate(prefabRoads[12], rootFreeRoads).GetComponent<Road>();
-         FreeRoads.Add(prefab);
+         road = Instantiate(prefabRoads[12], rootFreeRoads).GetComponent<Road>();
+         FreeRoads.Add(road);
 
-         prefab = Instantiate(prefabRoads[14], rootFreeRoads).GetComponent<Road>();
-         FreeRoads.Add(prefab);
+         road = Instantiate(prefabRoads[14], rootFreeRoads).GetComponent<Road>();
+         FreeRoads.Add(road);
 
-         prefab = Instantiate(prefabRoads[15], rootFreeRoads).GetComponent<Road>();
-         FreeRoads.Add(prefab);
+         road = Instantiate(prefabRoads[15], rootFreeRoads).GetComponent<Road>();
+         FreeRoads.Add(road);
 
-         prefab = Instantiate(prefabRoads[18], rootFreeRoads).GetComponent<Road>();
-         FreeRoads.Add(prefab);
+         road = Instantiate(prefabRoads[18], rootFreeRoads).GetComponent<Road>();
+         FreeRoads.Add(road);
 
-         prefab = Instantiate(prefabRoads[19], rootFreeRoads).GetComponent<Road>();
-         FreeRoads.Add(prefab);
+         road = Instantiate(prefabRoads[19], rootFreeRoads).GetComponent<Road>();
+         FreeRoads.Add(road);
 
-         prefab = Instantiate(prefabRoads[20], rootFreeRoads).GetComponent<Road>();
-         FreeRoads.Add(prefab);
+         road = Instantiate(prefabRoads[20], rootFreeRoads).GetComponent<Road>();
+         FreeRoads.Add(road);
 
-         prefab = Instantiate(prefabRoads[21], rootFreeRoads).GetComponent<Road>();
-         FreeRoads.Add(prefab);
+         road = Instantiate(prefabRoads[21], rootFreeRoads).GetComponent<Road>();
+         FreeRoads.Add(road);
 
-         prefab = Instantiate(prefabRoads[22], rootFreeRoads).GetComponent<Road>();
-         FreeRoads.Add(prefab);
+         road = Instantiate(prefabRoads[22], rootFreeRoads).GetComponent<Road>();
+         FreeRoads.Add(road);
 
-         prefab = Instantiate(prefabRoads[23], rootFreeRoads).GetComponent<Road>();
-         FreeRoads.Add(prefab);
+         road = Instantiate(prefabRoads[23], rootFreeRoads).GetComponent<Road>();
+         FreeRoads.Add(road);
 
-         prefab = Instantiate(prefabRoads[24], rootFreeRoads).GetComponent<Road>();
-         FreeRoads.Add(prefab);
+         road = Instantiate(prefabRoads[24], rootFreeRoads).GetComponent<Road>();
+         FreeRoads.Add(road);
 
-         prefab = Instantiate(prefabRoads[25], rootFreeRoads).GetComponent<Road>();
-         FreeRoads.Add(prefab);
+         road = Instantiate(prefabRoads[25], rootFreeRoads).GetComponent<Road>();
+         FreeRoads.Add(road);
       }
 
       for (int i = 0; i < 3; i++)
       {
-         prefab = Instantiate(prefabRoads[1], rootFreeRoads).GetComponent<Road>();
-         FreeRoads.Add(prefab);
+         road = Instantiate(prefabRoads[1], rootFreeRoads).GetComponent<Road>();
+         FreeRoads.Add(road);
       }
 
       for (int i = 0; i < 4; i++)
       {
-         prefab = Instantiate(prefabRoads[2], rootFreeRoads).GetComponent<Road>();
-         FreeRoads.Add(prefab);
+         road = Instantiate(prefabRoads[2], rootFreeRoads).GetComponent<Road>();
+         FreeRoads.Add(road);
 
-         prefab = Instantiate(prefabRoads[3], rootFreeRoads).GetComponent<Road>();
-         FreeRoads.Add(prefab);
+         road = Instantiate(prefabRoads[3], rootFreeRoads).GetComponent<Road>();
+         FreeRoads.Add(road);
 
-         prefab = Instantiate(prefabRoads[4], rootFreeRoads).GetComponent<Road>();
-         FreeRoads.Add(prefab);
+         road = Instantiate(prefabRoads[4], rootFreeRoads).GetComponent<Road>();
+         FreeRoads.Add(road);
 
-         prefab = Instantiate(prefabRoads[5], rootFreeRoads).GetComponent<Road>();
-         FreeRoads.Add(prefab);
+         road = Instantiate(prefabRoads[5], rootFreeRoads).GetComponent<Road>();
+         FreeRoads.Add(road);
       }
 
       for (int i = 0; i < 5; i++)
       {
-         prefab = Instantiate(prefabRoads[10], rootFreeRoads).GetComponent<Road>();
-         FreeRoads.Add(prefab);
+         road = Instantiate(prefabRoads[10], rootFreeRoads).GetComponent<Road>();
+         FreeRoads.Add(road);
       }
 
       for (int i = 0; i < 1; i++)
       {
-         prefab = Instantiate(prefabRoads[6], rootFreeRoads).GetComponent<Road>();
-         FreeRoads.Add(prefab);
+         road = Instantiate(prefabRoads[6], rootFreeRoads).GetComponent<Road>();
+         FreeRoads.Add(road);
 
-         prefab = Instantiate(prefabRoads[7], rootFreeRoads).GetComponent<Road>();
-         FreeRoads.Add(prefab);
+         road = Instantiate(prefabRoads[7], rootFreeRoads).GetComponent<Road>();
+         FreeRoads.Add(road);
 
-         prefab = Instantiate(prefabRoads[16], rootFreeRoads).GetComponent<Road>();
-         FreeRoads.Add(prefab);
+         road = Instantiate(prefabRoads[16], rootFreeRoads).GetComponent<Road>();
+         FreeRoads.Add(road);
 
-         prefab = Instantiate(prefabRoads[17], rootFreeRoads).GetComponent<Road>();
-         FreeRoads.Add(prefab);
+         road = Instantiate(prefabRoads[17], rootFreeRoads).GetComponent<Road>();
+         FreeRoads.Add(road);
       }
 
-      prefab = Instantiate(prefabRoads[13], rootFreeRoads).GetComponent<Road>();
-      FreeRoads.Add(prefab);
+      road = Instantiate(prefabRoads[13], rootFreeRoads).GetComponent<Road>();
+      FreeRoads.Add(road);
 
       arrowMaterials1 = new List<Material>();
       arrowMaterials2 = new List<Material>();

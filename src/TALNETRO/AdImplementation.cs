@@ -217,35 +217,35 @@ namespace TALNETRO
         {
             if (_isBannerShowing)
             {
-                bool shouldShowBanner = true;
+                bool shouldRemoveBanner = true;
                 if (ExclusiveConstants.SINGLE_GAME_PLATFORM)
                 {
                     if (PanelManager.Instance.type == PANEL.GAMEOVER)
                     {
-                        shouldShowBanner = false;
+                        shouldRemoveBanner = false;
                     }
                     if (PanelManager.Instance.lastType == PANEL.GAMEOVER && PanelManager.Instance.type == PANEL.FREE_STUFF)
                     {
-                        shouldShowBanner = false;
+                        shouldRemoveBanner = false;
                     }
                 }
                 else
                 {
                     if (PanelManager.Instance.type == PANEL.GAMEOVER)
                     {
-                        shouldShowBanner = false;
+                        shouldRemoveBanner = false;
                     }
                     if (PanelManager.Instance.lastType == PANEL.GAMEOVER && PanelManager.Instance.type == PANEL.FREE_STUFF)
                     {
-                        shouldShowBanner = false;
+                        shouldRemoveBanner = false;
                     }
                     if (SceneManager.Instance.IsSlot)
                     {
-                        shouldShowBanner = false;
+                        shouldRemoveBanner = false;
                     }
                 }
 
-                if (shouldShowBanner)
+                if (shouldRemoveBanner)
                 {
                     AdMediator.Instance.DestroyBanner();
                 }

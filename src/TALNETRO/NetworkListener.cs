@@ -134,9 +134,9 @@ namespace TALNETRO
 
 							if (ticketTransform != null)
 							{
-								var lockStill = ForegroundManager.Instance.stripPanel.Online.ticketLock.GetComponent<RectTransform>();
+								var lockTransform = ForegroundManager.Instance.stripPanel.Online.ticketLock.GetComponent<RectTransform>();
 
-								if (lockStill != null)
+								if (lockTransform != null)
 								{
 									int fontSize = ForegroundManager.Instance.stripPanel.Online.ticketSize.fontSize;
 									float worstCasePixelsPerChar = 0.625f;
@@ -166,7 +166,7 @@ namespace TALNETRO
 										currentPos = 330;
 									}
 
-									lockStill.anchoredPosition = new Vector2(-currentPos, lockStill.anchoredPosition.y);
+									lockTransform.anchoredPosition = new Vector2(-currentPos, lockTransform.anchoredPosition.y);
 								}
 							}
 						}
