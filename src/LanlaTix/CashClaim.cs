@@ -32,9 +32,7 @@ namespace LanlaTix
             AddField("cashemail", _cashemail);
             AddField("amount", _amount);
 
-            string userId = NetworkID.UserID;
-            string amount = _amount;
-            string key = MD5Core.GetHashString(userId + _md5Salt + "PRODUCT_ID_PLACEHOLDER" + _cashemail + amount).ToLower();
+            string key = MD5Core.GetHashString(NetworkID.UserID + _md5Salt + "PRODUCT_ID_PLACEHOLDER" + _cashemail + _amount).ToLower();
             AddField("key", key);
             AddField("productName", "PRODUCT_ID_PLACEHOLDER");
         }

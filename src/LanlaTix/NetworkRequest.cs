@@ -69,8 +69,7 @@ namespace LanlaTix
 		{
 			get
 			{
-				string temp = _url + "|IPAddress=" + Network.player.ipAddress + "|version=3.2.6" + "|statusCode=" + _statusCode + "|responseCode=" + _responseCode + "|platform=" + Constants.OS + "|" + _params;
-				return temp;
+				return _url + "|IPAddress=" + Network.player.ipAddress + "|version=3.2.6" + "|statusCode=" + _statusCode + "|responseCode=" + _responseCode + "|platform=" + Constants.OS + "|" + _params;
 			}
 		}
 

@@ -58,8 +58,7 @@ namespace LanlaTix
 
 		private void FailedRequest()
 		{
-			int code = _responseCode;
-			switch ( code )
+			switch ( _responseCode )
 			{
 				case 7:
 					ForegroundManager.Instance.OpenPopupSimple( 

@@ -388,7 +388,7 @@ namespace TALNETRO
                 {
                     { "To", providerName }
                 });
-                PlatformDebugConsole.Print(("AdMediator SwitchInterstitialPriority() switched to " + providerName), false);
+                PlatformDebugConsole.Print("AdMediator SwitchInterstitialPriority() switched to " + providerName, false);
                 ShowInterstitial();
             }
         }
@@ -754,7 +754,7 @@ namespace TALNETRO
                     if(MiniGameProperties.Instance.PlayingTimeSinceLastAd > MiniGameProperties.Instance.GetAdInterval())
                     {
                         PlayerPrefs.SetInt("BigTimePlayerLostGameInterstitialAdCount", 2);
-                        PlayerPrefs.SetInt("BigTimePlayerShowVideoAdCount", PlayerPrefs.GetInt("BigTimePlayerShowVideoAdCount", 0) + (int)(2));
+                        PlayerPrefs.SetInt("BigTimePlayerShowVideoAdCount", PlayerPrefs.GetInt("BigTimePlayerShowVideoAdCount", 0) + 2);
                     }
                 }
                 else
