@@ -292,7 +292,7 @@ public class Car : MonoBehaviour
 		if (!Jumping || grounded)
 		{
 			Vector3 currentVelocity = new Vector3(carRigidbody.velocity.x, 0.0f, carRigidbody.velocity.z);
-			currentVelocity = transform.forward * Mathf.Clamp(currentVelocity.magnitude * ACCELERATION, MaxSpeed * 0.1f, Mathf.Min(MaxSpeed + AddedBoost, 12.0f));
+			currentVelocity = transform.forward * Mathf.Clamp(currentVelocity.magnitude * ACCELERATION, MaxSpeed * 0.1f, Mathf.Min(MaxSpeed + AddedBoost, SlingGameManager.CAR_MAX_SPEED));
 			carRigidbody.velocity = new Vector3(currentVelocity.x, carRigidbody.velocity.y, currentVelocity.z);
 		}
 	}
@@ -496,7 +496,7 @@ public class Car : MonoBehaviour
 		targetRotMesh = Quaternion.Euler(Vector3.zero);
 		targetRotWheels = Quaternion.Euler(Vector3.zero);
 		driftParticles.Stop();
-		MaxSpeed = Mathf.Min(8.5f + (Singleton<SlingGameManager>.Instance.CurrentLevel.GetDecryptedInt * 0.0025f), 12.0f);
+		MaxSpeed = Mathf.Min(SlingGameManager.CAR_SPEED_START + (Singleton<SlingGameManager>.Instance.CurrentLevel.GetDecryptedInt * SlingGameManager.CAR_SPEED_INCREMENT), SlingGameManager.CAR_MAX_SPEED);
 
 		sparks.Reset();
 
@@ -838,7 +838,7 @@ public class Car : MonoBehaviour
 		targetRotMesh = Quaternion.Euler(Vector3.zero);
 		targetRotWheels = Quaternion.Euler(Vector3.zero);
 
-		MaxSpeed = 8.5f;
+		MaxSpeed = SlingGameManager.CAR_SPEED_START;
 
 		Pole lastPole = null;
 		while (Singleton<SlingGameManager>.Instance.GameState == SlingGameManager.GameStates.Prepare)
