@@ -3,7 +3,10 @@ using UnityEngine;
 // Sits on the car with a trigger collider: sparks while it touches a wall.
 public class Sparks : MonoBehaviour
 {
-    public bool Sparking;
+    public bool Sparking
+    {
+        get { return walls > 0; }
+    }
 
     [SerializeField]
     private ParticleSystem particles;
@@ -16,17 +19,14 @@ public class Sparks : MonoBehaviour
         if (!dead && other.tag.Equals("Wall"))
         {
             walls++;
-            Sparking = true;
             particles.Play();
         }
     }
 
     private void OnTriggerExit(Collider other)
     {
-        if (other.tag.Equals("Wall") && --walls <= 0)
+        if (other.tag.Equals("Wall") && walls > 0 && --walls == 0)
         {
-            walls = 0;
-            Sparking = false;
             particles.Stop();
         }
     }
@@ -35,7 +35,6 @@ public class Sparks : MonoBehaviour
     {
         dead = false;
         walls = 0;
-        Sparking = false;
         particles.Stop();
     }
 
@@ -43,7 +42,6 @@ public class Sparks : MonoBehaviour
     {
         dead = true;
         walls = 0;
-        Sparking = false;
         particles.Stop();
     }
 }
