@@ -53,7 +53,7 @@ public static class Program
                     // The game-over panel's buttons close it before the call.
                     case "restart": PanelManager.Instance.OpenPanel(PANEL.NONE); sling.RestartGame(); break;
                     case "quit": PanelManager.Instance.OpenPanel(PANEL.NONE); sling.QuitGame(); break;
-                    case "pass": Wait(SlingScene.DriveTime()); SlingScene.Pass(); break;
+                    case "pass": Wait(SlingScene.PassTime()); SlingScene.Pass(); break;
                     case "crash": SlingScene.Crash(); break;
                     case "ok": ForegroundManager.Instance.ClickOk(); break;
                     case "cancel": ForegroundManager.Instance.ClickCancel(); break;

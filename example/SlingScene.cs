@@ -355,10 +355,16 @@ public static class SlingScene
         return manager.Roads == null ? null : manager.Roads.FirstOrDefault(r => Get<BoxCollider>(r, "endCollider").enabled);
     }
 
-    // How long the car takes to drive a road at its speed.
-    public static float DriveTime()
+    // How long the car takes to reach the next road's end from where it is, at its speed: nothing once there.
+    // Until the spawner has laid the road after it, the car drives on at least a road's length.
+    public static float PassTime()
     {
-        return ROAD_LENGTH / Singleton<SlingGameManager>.Instance.Car.MaxSpeed;
+        Road road = NextRoad();
+        Car car = Singleton<SlingGameManager>.Instance.Car;
+        float ahead = road == null ? 0f : -road.End.InverseTransformPoint(car.transform.position).z;
+        if (road == null || road == Singleton<SlingGameManager>.Instance.Roads.Last())
+            ahead = Mathf.Max(ahead, ROAD_LENGTH);
+        return Mathf.Max(ahead, 0f) / car.MaxSpeed;
     }
 
     // The car drives through the next road: it is put on the road's end (unless already past it), picks up
